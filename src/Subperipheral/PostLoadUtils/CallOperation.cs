@@ -88,7 +88,7 @@ namespace JSONLoader3.Subperipheral.PostLoadUtils
     /// <param name="Success"><inheritdoc path="/param"/> true or false, as to whether the Operation was successfully performed.</param>
     /// <param name="Result"><inheritdoc path="/param"/> of performing the operation.</param>
     /// <seealso cref="OperationResult"/>
-    public class OperationResult<T>(bool Success, T Result) : IOperationResult
+    public class OperationResult<T>(bool Success, T Result = default) : IOperationResult
     {
         /// <inheritdoc/>
         public bool Success { get; } = Success;

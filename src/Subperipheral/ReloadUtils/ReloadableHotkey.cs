@@ -16,7 +16,7 @@ namespace JSONLoader3.Subperipheral.ReloadUtils
     {
         public static void InsertReloadableHotkey(ConfigFile configFile)
         {
-            HotkeyInserter.CreateAndInsertHotkey(configFile, "Reload Loader", "Reloads the Loaders Content entirely.", new() {
+            HotkeyInserter.CreateAndInsertHotkey(configFile, "Reload Loader", "Reloads the Loaders Content entirely.", new List<Key>() {
             HotkeyHelper.GetKey(KeyCode.LeftControl), HotkeyHelper.GetKey(KeyCode.LeftShift), HotkeyHelper.GetKey(KeyCode.R)
         }, () => ReloadableHandler.ReloadAll());
         }

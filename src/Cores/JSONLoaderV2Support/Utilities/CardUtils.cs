@@ -23,6 +23,8 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using static JSONLoader3.Subperipheral.JSONLoaderTranslatables.GetAllLanguageCodesUtil;
+using static JSONLoader3.JSONLoader3;
+using static JSONLoader3.Peripheral.JSON_SCHEMA.WriteSchema;
 
 namespace JSONLoader3.Cores.JSONLoaderV2Support.Utilities
 {

@@ -14,7 +14,6 @@ using JSONLoader3.Cores.JSONLoaderV2Support.Schemas;
 using JSONLoader3.Peripheral.JSON_LINT;
 using JSONLoader3.Peripheral.JSON_SCHEMA;
 using JSONLoader3.Subperipheral.JSONLoaderAPI.Shared.Utils;
-using OldAPI.Utils;
 using Sirenix.Utilities;
 using System;
 using System.Collections.Generic;

@@ -51,12 +51,12 @@ public class CardAPI
     internal static void InsertHandlers()
     {
         OperationHandleMaker.RegisterHandler<Card>(
-            managingAPI:                "JSONLoaderV2",
-            fileIndicator:              ".jldr2",
+            LoaderName:                 "JSONLoaderV2",
+            fileExtension:              ".jldr2",
             DefineConfiguration.OLDJsonAPICachePath.Value,
             DefineConfiguration.NEWJsonAPICachePath.Value,
-            handleRemovalOperation:    HandleRemoval,
-            handleReloadOperation:     HandleReloading
+            removeHandler:             HandleRemoval,
+            reloadHandler:             HandleReloading
         );
     }
     /// <summary>

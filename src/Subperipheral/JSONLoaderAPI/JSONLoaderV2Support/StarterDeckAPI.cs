@@ -49,14 +49,14 @@ public class StarterDeckAPI
     internal static void InsertHandlers()
     {
         OperationHandleMaker.RegisterHandler<Deck>(
-            managingAPI:                "JSONLoaderV2",
-            fileIndicator:              "_deck.jldr2",
+            LoaderName:                 "JSONLoaderV2",
+            fileExtension:              "_deck.jldr2",
             DefineConfiguration.OLDJsonAPICachePath.Value,
             DefineConfiguration.NEWJsonAPICachePath.Value
         );
         // The reload handler goes on DeckData, which matches the type that ReloadDeck, FetchDeck
         // and ContainsDeck use to create their operations.
-        OperationHandleMaker.RegisterEntryHandler<DeckData>(handleReloadOperation: HandleReloading);
+        OperationHandleMaker.RegisterEntryHandler<DeckData>(reloadHandler: HandleReloading);
     }
     static string GetDeckName(CallOperation operation)
     {

@@ -30,7 +30,7 @@ namespace JSONLoader3.Subperipheral.JSONLoaderAPI.JSONLoaderV2Support
         DefineConfiguration.NEWJsonAPICachePath.Value);
 
       // Register Handlers to Create, Retrieve & Handle posting processing of TribeInfo.
-      OperationHandleMaker.RegisterEntryHandler<TribeData>(handleReloading: HandleReloading);
+      OperationHandleMaker.RegisterEntryHandler<TribeData>(reloadHandler: HandleReloading);
     }
 
     /// <summary>

@@ -23,8 +23,8 @@ namespace JSONLoader3.Subperipheral.JSONLoaderAPI.Shared.Info
         /// </summary>
         private static readonly Dictionary<Type, Func<List<(int, string, string)>, string, string, object>> InfoRegisterAssociations = new()
         {
-            {typeof(Cores.JSONLoaderV1Support.Schemas.Card), (x,y,z) => JSONLoader3.Cores.JSONLoaderV1Support.Utilities.CardUtils.ParseImmediate(x, y, z) },
-            {typeof(Cores.JSONLoaderV2Support.Schemas.Card), (x,y,z) => JSONLoader3.Cores.JSONLoaderV2Support.Utilities.CardUtils.ParseImmediate(x, y, z) },
+            {typeof(Cores.JSONLoaderV1Support.Schemas.Card), (x,y,z) => Cores.JSONLoaderV1Support.Utilities.CardUtils.ParseImmediate(x, y, z) },
+            {typeof(Cores.JSONLoaderV2Support.Schemas.Card), (x,y,z) => Cores.JSONLoaderV2Support.Utilities.CardUtils.ParseImmediate(x, y, z) },
             {typeof(Cores.JSONLoaderV2Support.Schemas.Deck), (x,y,z) => DeckUtils.ParseImmediate(x, y, z) },
             {typeof(Cores.JSONLoaderV2Support.Schemas.Tribe), (x,y,z) => TribeUtils.ParseImmediate(x, y, z) },
         };

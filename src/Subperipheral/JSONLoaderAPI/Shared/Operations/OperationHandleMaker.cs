@@ -118,7 +118,7 @@ namespace JSONLoader3.Subperipheral.JSONLoaderAPI.Shared.Operations
 
         //Operations
 
-        internal static (List<string> JSON, Assembly OldAssembly, bool Cache, List<object> Remains) GetOperationInfo(CallOperation operation)
+        internal static (List<string> PreLoadLocations, Assembly ContainingAssembly, bool FromProject, List<object> OperationArguments) GetOperationInfo(CallOperation operation)
         {
             // OperationInfo must hold, in this order, the list of JSON texts, the calling
             // assembly, the cache flag and a list of extra arguments; a slot holding another type

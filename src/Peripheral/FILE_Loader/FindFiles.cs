@@ -1,0 +1,40 @@
+/*
+ * Walks the plugins folder for definition files: "_tribe.jldr2" tribes, "_deck.jldr2" decks,
+ * other ".jldr2" files as V2 cards and ".jldr" files as V1 cards. Each found file is kept with its
+ * mod's folder, the top folder under the plugins folder that holds it.
+ */
+using BepInEx;
+
+namespace JSONLoader3.Peripheral.FILE_Loader
+{
+    public enum DefinitionKind { V1Card, V2Card, Tribe, Deck }
+
+    public class FindFiles
+    {
+        internal static List<(DefinitionKind Kind, string ModFolder, string File)> FoundFiles = new();
+
+        public static void FindFilesToLoad()
+        {
+            string root = Paths.PluginPath;
+            // A missing plugins folder finds nothing.
+            if (!Directory.Exists(root)) return;
+
+            foreach (string file in Directory.EnumerateFiles(root, "*", SearchOption.AllDirectories).OrderBy(x => x, StringComparer.Ordinal))
+            {
+                string name = Path.GetFileName(file).ToLowerInvariant();
+                DefinitionKind kind;
+                if (name.EndsWith("_tribe.jldr2")) kind = DefinitionKind.Tribe;
+                else if (name.EndsWith("_deck.jldr2")) kind = DefinitionKind.Deck;
+                else if (name.EndsWith(".jldr2")) kind = DefinitionKind.V2Card;
+                else if (name.EndsWith(".jldr")) kind = DefinitionKind.V1Card;
+                else continue;
+
+                string relative = file.Substring(root.Length).TrimStart(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
+                int separator = relative.IndexOfAny(new[] { Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar });
+                string modFolder = separator < 0 ? root : Path.Combine(root, relative.Substring(0, separator));
+                FoundFiles.Add((kind, modFolder, file));
+            }
+            JSONLoader3.FormatLogger("Debug", nameof(FindFiles), $"Found {FoundFiles.Count} definition files under {root}.");
+        }
+    }
+}
