@@ -38,7 +38,8 @@ namespace JSONLoader3.Cores.JSONLoaderV1Support.Utilities
                 (var JSONCard, bool isSuccess) = LintingTools.LintAgainstSchema<Schemas.Card>(file, schema, "JSONLoaderV1");
                 if (!isSuccess) continue;
 
-                var existing = reloading ? allJLDRCards.FirstOrDefault(x => x.name == ParseObject(JSONCard, file, pluginName).name) : null;
+                string name = JSONCard.LastOrDefault(x => x.Item1 == 1 && x.Item2 == "name").Item3?.Trim('"');
+                var existing = reloading ? allJLDRCards.FirstOrDefault(x => x.name == name) : null;
                 if (existing is null) ParseImmediate(JSONCard, file, pluginName);
                 else TrackCardInfo(ReloadImmediate(JSONCard, file, pluginName, existing));
             }

@@ -58,7 +58,7 @@ namespace JSONLoader3.Cores.JSONLoaderV2Support.Utilities
             foreach (var entry in GetDeckEntries(JSONDeck))
             {
                 var existing = allJLDR2Decks.FirstOrDefault(x => x is not null && x.name == Text(entry, "name"));
-                TrackDeckInfo(existing is null ? ConvertEntry(entry, file, pluginName, null) : ReloadEntry(entry, file, pluginName, existing));
+                TrackDeckInfo(existing is null ? ConvertEntry(entry, file, pluginName) : ReloadEntry(entry, pluginName, existing));
             }
         }
 
@@ -70,7 +70,7 @@ namespace JSONLoader3.Cores.JSONLoaderV2Support.Utilities
         /// </summary>
         public static List<StarterDeckInfo> ParseImmediate(List<(int, string, string)> JSONDeck, string file, string pluginName)
         {
-            var decks = GetDeckEntries(JSONDeck).Select(x => ConvertEntry(x, file, pluginName, null)).Where(x => x is not null).ToList();
+            var decks = GetDeckEntries(JSONDeck).Select(x => ConvertEntry(x, file, pluginName)).Where(x => x is not null).ToList();
             decks.ForEach(TrackDeckInfo);
             return decks.Count == 0 ? null : decks;
         }
@@ -90,13 +90,13 @@ namespace JSONLoader3.Cores.JSONLoaderV2Support.Utilities
                 JSONLoader3.FormatLogger("Error", nameof(DeckUtils), $"Attempted to reload '{existingInfo.name}' using a JSON definition associated with '{Text(entries[0], "name")}'.");
                 return null;
             }
-            return ReloadEntry(entries[0], file, pluginName, existingInfo);
+            return ReloadEntry(entries[0], pluginName, existingInfo);
         }
 
         /// <summary>
         /// A reload changes the listed fields, or, with no list, the fields that the entry holds.
         /// </summary>
-        private static StarterDeckInfo ReloadEntry(List<(int, string, string)> entry, string file, string pluginName, StarterDeckInfo existing)
+        private static StarterDeckInfo ReloadEntry(List<(int, string, string)> entry, string pluginName, StarterDeckInfo existing)
         {
             var fields = Items(entry, "fieldsToEdit");
             if (fields.Count == 0) fields = ReloadableFieldResolver.GetReloadFields(entry, 2);
@@ -106,7 +106,7 @@ namespace JSONLoader3.Cores.JSONLoaderV2Support.Utilities
         /// <summary>
         /// An entry with fieldsToEdit edits the deck of that name; otherwise a new deck is added.
         /// </summary>
-        private static StarterDeckInfo ConvertEntry(List<(int, string, string)> entry, string file, string pluginName, StarterDeckInfo existing)
+        private static StarterDeckInfo ConvertEntry(List<(int, string, string)> entry, string file, string pluginName)
         {
             string name = Text(entry, "name");
             var fieldsToEdit = Items(entry, "fieldsToEdit");
