@@ -52,6 +52,12 @@ namespace JSONLoader3.Peripheral.JSON_LINT
         }
 
         /// <summary>
+        /// The items of a JSON array of names, trimmed of whitespace and quotes, with blank items dropped.
+        /// </summary>
+        internal static List<string> GetArrayStrings(string rawArray)
+            => GetArrayItems(rawArray).Select(x => x.Trim().Trim('"')).Where(x => !string.IsNullOrEmpty(x)).ToList();
+
+        /// <summary>
         /// The direct properties of one object, at level 2, as an object inside an array item
         /// of a file's top object; text that is not an object gives none.
         /// </summary>

@@ -83,9 +83,7 @@ namespace JSONLoader3.Cores.JSONLoaderV1Support.Utilities
 
             string Text(string key, string fallback = "") => values.TryGetValue(key, out var value) ? value.Trim('"') : fallback;
             int Number(string key, int fallback) => values.TryGetValue(key, out var value) ? int.Parse(value) : fallback;
-            List<string> Items(string key) => values.TryGetValue(key, out var value)
-                ? LintingTools.GetArrayItems(value).Select(x => x.Trim().Trim('"')).Where(x => !string.IsNullOrEmpty(x)).ToList()
-                : new();
+            List<string> Items(string key) => values.TryGetValue(key, out var value) ? LintingTools.GetArrayStrings(value) : new();
 
             string modPrefix = Text("modPrefix");
             var translatableStrings = new List<TranslatableString> { new("displayedName"), new("description"), new("defaultEvolutionName") };

@@ -124,7 +124,7 @@ namespace JSONLoader3.Cores.JSONLoaderV2Support.Objects
         public CardInfo ConvertCardObjectToCardInfo(CardInfo existing = null)
         {
             bool isEdit = existing != null || !fieldsToEdit.IsNullOrEmpty();
-            CardInfo info = existing ?? (isEdit ? CardManager.AllCardsCopy.FirstOrDefault(x => x.name == name) : new CardInfo());
+            CardInfo info = existing ?? (isEdit ? ReferenceResolver.FindCard(name) : new CardInfo());
             if (info == null)
             {
                 JSONLoader3.FormatLogger("Error", nameof(CardObject), $"Failed to find the card '{name}' to modify from {Path.GetFileName(file)}.");

@@ -6,7 +6,6 @@
  */
 using DiskCardGame;
 using InscryptionAPI.Ascension;
-using InscryptionAPI.Card;
 using JSONLoader3.Cores.JSONLoaderV2Support.Schemas;
 using JSONLoader3.Peripheral.JSON_LINT;
 using JSONLoader3.Peripheral.JSON_SCHEMA;
@@ -57,7 +56,8 @@ namespace JSONLoader3.Cores.JSONLoaderV2Support.Utilities
         {
             foreach (var entry in GetDeckEntries(JSONDeck))
             {
-                var existing = allJLDR2Decks.FirstOrDefault(x => x is not null && x.name == Text(entry, "name"));
+                string name = Text(entry, "name");
+                var existing = allJLDR2Decks.FirstOrDefault(x => x is not null && x.name == name);
                 TrackDeckInfo(existing is null ? ConvertEntry(entry, file, pluginName) : ReloadEntry(entry, pluginName, existing));
             }
         }
@@ -137,7 +137,7 @@ namespace JSONLoader3.Cores.JSONLoaderV2Support.Utilities
 
         private static CardInfo FindCard(string cardName, string deckName)
         {
-            var card = CardManager.AllCardsCopy.FirstOrDefault(x => x.name == cardName);
+            var card = ReferenceResolver.FindCard(cardName);
             if (card is null) JSONLoader3.FormatLogger("Error", nameof(DeckUtils), $"Deck '{deckName}' names the unknown card '{cardName}', which was skipped.");
             return card;
         }
@@ -154,7 +154,6 @@ namespace JSONLoader3.Cores.JSONLoaderV2Support.Utilities
             => entry.LastOrDefault(x => x.Item2 == key).Item3?.Trim('"') ?? "";
 
         private static List<string> Items(List<(int, string, string)> entry, string key)
-            => LintingTools.GetArrayItems(entry.LastOrDefault(x => x.Item2 == key).Item3 ?? "[]")
-                .Select(x => x.Trim().Trim('"')).Where(x => !string.IsNullOrEmpty(x)).ToList();
+            => LintingTools.GetArrayStrings(entry.LastOrDefault(x => x.Item2 == key).Item3 ?? "[]");
     }
 }

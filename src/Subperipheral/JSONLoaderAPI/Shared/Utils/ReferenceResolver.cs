@@ -15,7 +15,12 @@ namespace JSONLoader3.Subperipheral.JSONLoaderAPI.Shared.Utils
             => Resolve(() => TribeManager.NewTribes.FirstOrDefault(x => x.name == tribeName), onResolved, priority, description);
 
         public static void ResolveCardReference(string cardName, Action<CardInfo> onResolved, int priority = -1, string description = null)
-            => Resolve(() => CardManager.AllCardsCopy.FirstOrDefault(x => x.name == cardName), onResolved, priority, description);
+            => Resolve(() => FindCard(cardName), onResolved, priority, description);
+
+        /// <summary>
+        /// A card loaded so far, this plugin's or the base game's, by its name.
+        /// </summary>
+        internal static CardInfo FindCard(string cardName) => CardManager.AllCardsCopy.FirstOrDefault(x => x.name == cardName);
 
         private static void Resolve<T>(Func<T> find, Action<T> onResolved, int priority, string description) where T : class
             => OperationManager.ExecuteOrDeplementOperationAsAPICallImplementOperationAsReturningCall(
