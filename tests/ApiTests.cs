@@ -100,6 +100,14 @@ public class ApiTests : HostTest
     }
 
     [Fact]
+    public void ModifiedDeckKeepsTheChangeAfterReloadThoughItsModFolderLoadsAfterTheCache()
+    {
+        Assert.True(StarterDeckAPI.ModifyDecks("""{ "decks": [ { "name": "Woodland", "fieldsToEdit": ["title"], "title": "Grey Woods" } ] }"""));
+        ReloadableHandler.ReloadAll(reloadGame: false);
+        Assert.Equal("Grey Woods", DeckUtils.allJLDR2DecksPublic.Single(x => x.name == "Woodland").title);
+    }
+
+    [Fact]
     public void InfoLookupMapsSchemaTypesToTheirLists()
     {
         Assert.Equal(typeof(List<TribeManager.TribeInfo>), TypeToInfo.GetInfoFromType<Cores.JSONLoaderV2Support.Schemas.Tribe>());

@@ -1,9 +1,11 @@
 /*
  * Walks the plugins folder for definition files: "_tribe.jldr2" tribes, "_deck.jldr2" decks,
  * other ".jldr2" files as V2 cards and ".jldr" files as V1 cards. Each found file is kept with its
- * mod's folder, the top folder under the plugins folder that holds it.
+ * mod's folder, the top folder under the plugins folder that holds it. Files are taken in path order,
+ * those under the two API cache folders last.
  */
 using BepInEx;
+using JSONLoader3.Subperipheral.JSONLoaderConfiguration;
 
 namespace JSONLoader3.Peripheral.FILE_Loader
 {
@@ -19,7 +21,11 @@ namespace JSONLoader3.Peripheral.FILE_Loader
             // A missing plugins folder finds nothing.
             if (!Directory.Exists(root)) return;
 
-            foreach (string file in Directory.EnumerateFiles(root, "*", SearchOption.AllDirectories).OrderBy(x => x, StringComparer.Ordinal))
+            // Texts cached by the API load after every mod's own files, so that their edits land on top.
+            string[] cacheFolders = { DefineConfiguration.OLDJsonAPICachePath.Value, DefineConfiguration.NEWJsonAPICachePath.Value };
+            foreach (string file in Directory.EnumerateFiles(root, "*", SearchOption.AllDirectories)
+                .OrderBy(x => cacheFolders.Any(folder => Path.GetFullPath(x).StartsWith(Path.GetFullPath(folder).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar)))
+                .ThenBy(x => x, StringComparer.Ordinal))
             {
                 string name = Path.GetFileName(file).ToLowerInvariant();
                 DefinitionKind kind;
