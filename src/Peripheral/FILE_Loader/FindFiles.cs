@@ -22,9 +22,10 @@ namespace JSONLoader3.Peripheral.FILE_Loader
             if (!Directory.Exists(root)) return;
 
             // Texts cached by the API load after every mod's own files, so that their edits land on top.
-            string[] cacheFolders = { DefineConfiguration.OLDJsonAPICachePath.Value, DefineConfiguration.NEWJsonAPICachePath.Value };
+            string[] cacheFolders = new[] { DefineConfiguration.OLDJsonAPICachePath.Value, DefineConfiguration.NEWJsonAPICachePath.Value }
+                .Select(folder => Path.GetFullPath(folder).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar).ToArray();
             foreach (string file in Directory.EnumerateFiles(root, "*", SearchOption.AllDirectories)
-                .OrderBy(x => cacheFolders.Any(folder => Path.GetFullPath(x).StartsWith(Path.GetFullPath(folder).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar)))
+                .OrderBy(x => cacheFolders.Any(folder => Path.GetFullPath(x).StartsWith(folder)))
                 .ThenBy(x => x, StringComparer.Ordinal))
             {
                 string name = Path.GetFileName(file).ToLowerInvariant();
