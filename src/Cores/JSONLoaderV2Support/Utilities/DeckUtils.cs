@@ -13,6 +13,7 @@ using JSONLoader3.Subperipheral.ImageHandling;
 using JSONLoader3.Subperipheral.JSONLoaderAPI.Shared.Utils;
 using Sirenix.Utilities;
 using System.Collections.ObjectModel;
+using Deck = JSONLoader3.Cores.JSONLoaderV2Support.Schemas.Deck;
 
 namespace JSONLoader3.Cores.JSONLoaderV2Support.Utilities
 {

@@ -17,6 +17,7 @@ using System.Runtime.CompilerServices;
 using UnityEngine;
 using DiskCardGame;
 using InscryptionAPI.Card;
+using Card = JSONLoader3.Cores.JSONLoaderV1Support.Schemas.Card;
 
 namespace JSONLoader3.Subperipheral.JSONLoaderAPI.JSONLoaderV1Support
 {
