@@ -112,7 +112,7 @@ public class HotkeyInserter
     /// </summary>
     public static void InsertHotkey(Hotkey hotkey)
     {
-        HotkeyHelper.ImplementHotkey(hotkey);
+        HotkeyHelper.RegisterHotkey(hotkey);
     }
     
     /// <summary>
@@ -164,6 +164,6 @@ public class HotkeyInserter
     /// </summary>
     public static void UnsertHotkey(Hotkey hotkey)
     {
-        HotkeyHelper.DeplementHotkey(hotkey);
+        HotkeyHelper.UnregisterHotkey(hotkey);
     }
 }

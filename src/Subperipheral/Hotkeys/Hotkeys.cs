@@ -439,7 +439,7 @@ namespace JSONLoader3.Subperipheral.Hotkeys
         /// Equals, so the duplicate test compares references, and two separate hotkeys with the
         /// same name can both be registered.
         /// </summary>
-        internal static void ImplementHotkey(Hotkey hotkey)
+        internal static void RegisterHotkey(Hotkey hotkey)
         {
             if (hotkey != null && !HotkeyHelper.allRegisteredHotkeys.Contains(hotkey))
                 HotkeyHelper.allRegisteredHotkeys.Add(hotkey);
@@ -448,7 +448,7 @@ namespace JSONLoader3.Subperipheral.Hotkeys
         /// Removes the given instance if it is registered. A null or unknown hotkey leaves the list
         /// unchanged.
         /// </summary>
-        internal static void DeplementHotkey(Hotkey hotkey)
+        internal static void UnregisterHotkey(Hotkey hotkey)
         {
             HotkeyHelper.allRegisteredHotkeys.Remove(hotkey);
         }

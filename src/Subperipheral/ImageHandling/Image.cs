@@ -30,7 +30,7 @@ namespace JSONLoader3.Subperipheral.ImageHandling
       string.Equals(x.ContentHash, contentHash, StringComparison.Ordinal)
     );
 
-    internal static void ImplementImage(Image image)
+    internal static void RegisterImage(Image image)
     {
       if (image == null || !image.IsLoaded) return;
       // Image does not override Equals, so Contains looks for this same instance, not an equal
@@ -61,7 +61,7 @@ namespace JSONLoader3.Subperipheral.ImageHandling
         // Will pass the hash to LoadFromBytes and Assign it.
         if (!image.LoadFromBytes(imageData, contentHash)) return null;
 
-        ImplementImage(image);
+        RegisterImage(image);
         JSONLoader3.FormatLogger("Debug", nameof(Corkboard), $"Registered Image: {image.ImageName}. The Corkboard now contains {allRegisteredImages.Count} Registered Images.");
         return image;
       }

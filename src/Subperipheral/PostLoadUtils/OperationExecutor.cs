@@ -89,13 +89,13 @@ namespace JSONLoader3.Subperipheral.PostLoadUtils
                     {
                         // Not ready yet, so it moves to the returning list, where the returning
                         // passes retry it later.
-                        OperationStorage.DeplementOperationAsAPICallImplementOperationAsReturningCall(operation);
+                        OperationStorage.MoveOperationFromAPICallToReturningCall(operation);
                         continue;
                     }
 
                     // The operation is removed before its handler runs, so a failing handler does
                     // not leave it queued.
-                    OperationStorage.DeplementOperationAsAPICall(operation);
+                    OperationStorage.RemoveOperationAsAPICall(operation);
                     IOperationResult result = InvokeOperationHandler(operation);
 
                     if (!result.Success)
@@ -129,7 +129,7 @@ namespace JSONLoader3.Subperipheral.PostLoadUtils
                         continue;
                     }
 
-                    OperationStorage.DeplementOperationAsReturningCall(operation);
+                    OperationStorage.RemoveOperationAsReturningCall(operation);
                     // Counts the operations run in this pass, and a count of zero stops PostLoad's
                     // loop. Example: A (priority 0) waits on B (priority 5). Pass 1 skips A and
                     // runs B, returning 1; pass 2 runs A, returning 1; pass 3 returns 0.

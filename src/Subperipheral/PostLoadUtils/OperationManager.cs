@@ -2,8 +2,8 @@
  * Public entry points for the operation queues. QueueOperation adds to the API-call list,
  * QueueReturningOperation adds to the returning list, and RemoveOperationFromQueue clears an
  * operation from both. ExecuteOperation skips the queues and runs an operation at once through the
- * executor. The long-named internal helper runs an action immediately when its condition allows,
- * and otherwise wraps it as a returning call to be retried during post-load.
+ * executor. ExecuteOrQueueOperationAsReturningCall runs an action immediately when its condition
+ * allows, and otherwise wraps it as a returning call to be retried during post-load.
  */
 using System;
 
@@ -20,7 +20,7 @@ namespace JSONLoader3.Subperipheral.PostLoadUtils
         public static void QueueOperation(CallOperation operation)
         {
             // Adding an operation that is already present, as judged by Contains, has no effect.
-            OperationStorage.ImplementOperationAsAPICall(operation);
+            OperationStorage.AddOperationAsAPICall(operation);
         }
 
         /// <summary>
@@ -30,7 +30,7 @@ namespace JSONLoader3.Subperipheral.PostLoadUtils
         /// </summary>
         internal static void QueueReturningOperation(CallOperation operation)
         {
-            OperationStorage.ImplementOperationAsReturningCall(operation);
+            OperationStorage.AddOperationAsReturningCall(operation);
         }
 
         /// <summary>
@@ -40,8 +40,8 @@ namespace JSONLoader3.Subperipheral.PostLoadUtils
         {
             // Removing from a list that does not hold the operation does nothing, so this works
             // whichever queue the operation is in.
-            OperationStorage.DeplementOperationAsAPICall(operation);
-            OperationStorage.DeplementOperationAsReturningCall(operation);
+            OperationStorage.RemoveOperationAsAPICall(operation);
+            OperationStorage.RemoveOperationAsReturningCall(operation);
         }
 
         /// <summary>
@@ -77,7 +77,7 @@ namespace JSONLoader3.Subperipheral.PostLoadUtils
         /// For Internal Use Only. 
         /// Runs an immediate action, if no Condition is set or if the Condition is met. If the Condition is not met, the action is queued as a Returning Call, which will be added back to the call list on reload.
         /// </summary>
-        internal static void ExecuteOrDeplementOperationAsAPICallImplementOperationAsReturningCall(Func<bool> condition, Action action, Operator operation = Operator.MODIFY, int priority = 0, Func<string> diagnostic = null)
+        internal static void ExecuteOrQueueOperationAsReturningCall(Func<bool> condition, Action action, Operator operation = Operator.MODIFY, int priority = 0, Func<string> diagnostic = null)
         {
             // The condition is evaluated here once; if it passes, the action runs immediately and
             // nothing is queued.

@@ -21,25 +21,25 @@ namespace JSONLoader3.Subperipheral.PostLoadUtils
         public static ReadOnlyCollection<CallOperation> allAPICallsPublic => allAPICalls.AsReadOnly();
         public static ReadOnlyCollection<CallOperation> allReturningCallsPublic => allReturningCalls.AsReadOnly();
 
-        internal static void ImplementOperationAsAPICall(CallOperation operation)
+        internal static void AddOperationAsAPICall(CallOperation operation)
         {
             // Duplicate adds are ignored, so an operation appears in each list at most once.
             if (!allAPICalls.Contains(operation))
                 allAPICalls.Add(operation);
         }
 
-        internal static void ImplementOperationAsReturningCall(CallOperation operation)
+        internal static void AddOperationAsReturningCall(CallOperation operation)
         {
             if (!allReturningCalls.Contains(operation))
                 allReturningCalls.Add(operation);
         }
 
-        internal static void DeplementOperationAsAPICall(CallOperation operation)
+        internal static void RemoveOperationAsAPICall(CallOperation operation)
         {
             allAPICalls.Remove(operation);
         }
 
-        internal static void DeplementOperationAsReturningCall(CallOperation operation)
+        internal static void RemoveOperationAsReturningCall(CallOperation operation)
         {
             allReturningCalls.Remove(operation);
         }
@@ -48,16 +48,16 @@ namespace JSONLoader3.Subperipheral.PostLoadUtils
         /// Used when an API call's condition is unmet; it moves the call to the list that the retry
         /// passes read.
         /// </summary>
-        internal static void DeplementOperationAsAPICallImplementOperationAsReturningCall(CallOperation operation)
+        internal static void MoveOperationFromAPICallToReturningCall(CallOperation operation)
         {
-            DeplementOperationAsAPICall(operation);
-            ImplementOperationAsReturningCall(operation);
+            RemoveOperationAsAPICall(operation);
+            AddOperationAsReturningCall(operation);
         }
 
-        internal static void DeplementOperationAsReturningCallImplementOperationAsAPICall(CallOperation operation)
+        internal static void MoveOperationFromReturningCallToAPICall(CallOperation operation)
         {
-            DeplementOperationAsReturningCall(operation);
-            ImplementOperationAsAPICall(operation);
+            RemoveOperationAsReturningCall(operation);
+            AddOperationAsAPICall(operation);
         }
 
         internal static List<CallOperation> GetQueuedAPICallOperations()

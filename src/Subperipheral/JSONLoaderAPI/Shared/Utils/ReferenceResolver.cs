@@ -23,7 +23,7 @@ namespace JSONLoader3.Subperipheral.JSONLoaderAPI.Shared.Utils
         internal static CardInfo FindCard(string cardName) => CardManager.AllCardsCopy.FirstOrDefault(x => x.name == cardName);
 
         private static void Resolve<T>(Func<T> find, Action<T> onResolved, int priority, string description) where T : class
-            => OperationManager.ExecuteOrDeplementOperationAsAPICallImplementOperationAsReturningCall(
+            => OperationManager.ExecuteOrQueueOperationAsReturningCall(
                 () => find() != null, () => onResolved(find()), Operator.MODIFY, priority, description == null ? null : () => description);
     }
 
