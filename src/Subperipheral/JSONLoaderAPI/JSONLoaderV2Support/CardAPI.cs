@@ -66,9 +66,6 @@ public class CardAPI
     static string GetCardName(CallOperation operation)
     {
         var info = OperationHandleMaker.GetOperationInfo(operation);
-        var loadPriority = info.PreLoadLocations;
-        var fileLocation = info.ContainingAssembly;
-        var isProject = info.FromProject;
         var args = info.OperationArguments;
 
         // An empty argument list, a non-string first argument, or a null, empty or whitespace-only
@@ -138,10 +135,7 @@ public class CardAPI
         if (lintResult == false) return new OperationResult<CardInfo>(false, null);
 
         var info = OperationHandleMaker.GetOperationInfo(operation);
-        var loadPriority = info.PreLoadLocations;
         var fileLocation = info.ContainingAssembly;
-        var isProject = info.FromProject;
-        var args = info.OperationArguments;
 
         // The lint results, the JSON, the directory of the calling mod's assembly and the existing
         // CardInfo go to ReloadImmediate; success is judged only by a non-null result.

@@ -61,9 +61,6 @@ public class StarterDeckAPI
     static string GetDeckName(CallOperation operation)
     {
         var info = OperationHandleMaker.GetOperationInfo(operation);
-        var loadPriority = info.PreLoadLocations;
-        var fileLocation = info.ContainingAssembly;
-        var isProject = info.FromProject;
         var args = info.OperationArguments;
 
         // The name must be a non-blank string in the first operation argument; otherwise an
@@ -94,10 +91,7 @@ public class StarterDeckAPI
         if (lintResult == false) return new OperationResult<StarterDeckInfo>(false, null);
 
         var info = OperationHandleMaker.GetOperationInfo(operation);
-        var loadPriority = info.PreLoadLocations;
         var fileLocation = info.ContainingAssembly;
-        var isProject = info.FromProject;
-        var args = info.OperationArguments;
 
         // The existing StarterDeckInfo is handed to ReloadImmediate together with the lint
         // results, the JSON and the calling assembly's directory; a null result counts as failure.

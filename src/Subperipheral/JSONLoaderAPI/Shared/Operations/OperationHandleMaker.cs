@@ -118,7 +118,7 @@ namespace JSONLoader3.Subperipheral.JSONLoaderAPI.Shared.Operations
 
         //Operations
 
-        internal static (List<string> PreLoadLocations, Assembly ContainingAssembly, bool FromProject, List<object> OperationArguments) GetOperationInfo(CallOperation operation)
+        internal static (List<string> JSON, Assembly ContainingAssembly, bool Cache, List<object> OperationArguments) GetOperationInfo(CallOperation operation)
         {
             // OperationInfo must hold, in this order, the list of JSON texts, the calling
             // assembly, the cache flag and a list of extra arguments; a slot holding another type
@@ -129,14 +129,14 @@ namespace JSONLoader3.Subperipheral.JSONLoaderAPI.Shared.Operations
 
         internal static string CacheOperation<T>(CallOperation operation, string LoaderName, string fileExtension, string oldCacheDirectory, string newCacheDirectory)
         {
-            var (JSON, OldAssembly, Cache, Remains) = GetOperationInfo(operation);
+            var (JSON, ContainingAssembly, Cache, _) = GetOperationInfo(operation);
             // Empty input fails with ArgumentException before the cacher is called.
             if (JSON.Count == 0) throw new ArgumentException($"No JSON was provided for the {operation.Operation} Operation.");
             // The cache flag selects the directory: true uses oldCacheDirectory and false uses
             // newCacheDirectory. The string that Cacher.CacheJSON returns is what linting and
             // registration later receive as the file.
             string chosenCacheDirectory = Cache ? oldCacheDirectory : newCacheDirectory;
-            return Cacher.CacheJSON<T>(JSON, OldAssembly, chosenCacheDirectory, LoaderName, fileExtension);
+            return Cacher.CacheJSON<T>(JSON, ContainingAssembly, chosenCacheDirectory, LoaderName, fileExtension);
         }
 
 
@@ -175,11 +175,11 @@ namespace JSONLoader3.Subperipheral.JSONLoaderAPI.Shared.Operations
 
         internal static object RegisterOperationInfo<T>(CallOperation operation, List<(int, string, string)> validatedJSON, string file)
         {
-            var (JSON, OldAssembly, Cache, Remains) = GetOperationInfo(operation);
+            var (_, ContainingAssembly, _, _) = GetOperationInfo(operation);
             // Despite the variable's name, this is the directory that holds the calling assembly:
             // a location of plugins/Foo/Foo.dll yields plugins/Foo, and that string is passed to
             // InfoRegister as the plugin name.
-            string pluginName = Path.GetDirectoryName(OldAssembly.Location);
+            string pluginName = Path.GetDirectoryName(ContainingAssembly.Location);
             return InfoRegister.RegisterInfo<T>(validatedJSON, file, pluginName);
         }
 
@@ -196,13 +196,13 @@ namespace JSONLoader3.Subperipheral.JSONLoaderAPI.Shared.Operations
             string file = CacheOperation<T>(operation, LoaderName, fileExtension, oldCacheDirectory, newCacheDirectory);
             // Only the lint flag is used, as both the success and the value. The validated entries
             // are discarded, so nothing is registered.
-            var (ValidatedJSON, isLintSuccess) = LintOperation<T>(file, LoaderName);
+            var (_, isLintSuccess) = LintOperation<T>(file, LoaderName);
             return new OperationResult<bool>(isLintSuccess, isLintSuccess);
         }
 
         private static IOperationResult HandleFetch<T>(CallOperation operation)
         {
-            var (JSON, OldAssembly, Cache, Remains) = GetOperationInfo(operation);
+            var (_, _, _, Remains) = GetOperationInfo(operation);
             // The name must be the first extra argument and must be a string; an empty Remains
             // list or a non-string first item throws ArgumentException.
             string name = Remains.Count == 0 || !(Remains[0] is string key) ? throw new ArgumentException($"No Valid Name was provide for the FETCH Operation.") : key;
