@@ -112,7 +112,7 @@ namespace JSONLoader3.Subperipheral.PostLoadUtils
 
         internal static int ProcessReturningCallOperations()
         {
-            var skippedCount = 0;
+            var executedCount = 0;
             foreach (CallOperation operation in OperationStorage.GetQueuedReturningCallOperations())
             {
                 try
@@ -133,7 +133,7 @@ namespace JSONLoader3.Subperipheral.PostLoadUtils
                     // Counts the operations run in this pass, and a count of zero stops PostLoad's
                     // loop. Example: A (priority 0) waits on B (priority 5). Pass 1 skips A and
                     // runs B, returning 1; pass 2 runs A, returning 1; pass 3 returns 0.
-                    ++skippedCount;
+                    ++executedCount;
 
                     IOperationResult result = InvokeOperationHandler(operation);
 
@@ -146,7 +146,7 @@ namespace JSONLoader3.Subperipheral.PostLoadUtils
                     JSONLoader3.FormatLogger("ERROR", "OperationExecutor", $"Failed to process Returning Call: {operation.GetDiagnostic()}\n{ex}");
                 }
             }
-            return skippedCount;
+            return executedCount;
         }
 
         private static IOperationResult HandleActionOperation(CallOperation operation)

@@ -45,7 +45,7 @@ namespace JSONLoader3.Cores.JSONLoaderV2Support.Utilities
         //list to store tracked CardInfo objects
         internal static List<CardInfo> allJLDR2Cards = new List<CardInfo>();
 
-        //read-only public accessor for allCards
+        //read-only public accessor for allJLDR2Cards
         public static System.Collections.ObjectModel.ReadOnlyCollection<CardInfo> allJLDR2CardsPublic
         {
             // Wraps the live list instead of copying it, so callers see later additions and
@@ -105,7 +105,7 @@ namespace JSONLoader3.Cores.JSONLoaderV2Support.Utilities
                 else Parse(JSONCard, fullFilePath, modGUID);
             }
         }
-        #region basic sett
+        #region tracking and parsing
 
         //Tracking CardInfo objects
         private static void TrackCardInfo(CardInfo info)

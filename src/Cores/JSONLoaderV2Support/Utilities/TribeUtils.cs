@@ -19,7 +19,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
-using System .Linq;
+using System.Linq;
 using System.Runtime.CompilerServices;
 
 namespace JSONLoader3.Cores.JSONLoaderV2Support.Utilities
@@ -226,7 +226,7 @@ namespace JSONLoader3.Cores.JSONLoaderV2Support.Utilities
                                 fieldsToEdit = LintingTools.GetArrayItems(valueData)
                                     .Select(x => x.Trim().Trim('"'))
                                     .Where(x => !string.IsNullOrEmpty(x))
-                                    .ToList<string>();
+                                    .ToList();
 
                                 JSONLoader3.FormatLogger("Verbose", nameof(TribeUtils), "Found " + names + " with value of (" + string.Join(", ", fieldsToEdit) + ") successfully while parsing " + typeof(Tribe).Name + " from " + Path.GetFileNameWithoutExtension(pluginName) + " specifically " + Path.GetFileNameWithoutExtension(file) + ".");
                             }
